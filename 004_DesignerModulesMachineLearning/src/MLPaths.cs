@@ -10,7 +10,7 @@ namespace Designer.Modules.MachineLearning
 {
     public static class MLPaths
     {
-        private static readonly string AppDataFolder = Path.Combine(
+        internal static readonly string AppDataFolder = Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ML" );
         
         private static readonly string LastModelFolderFilePath = Path.Combine( AppDataFolder, "last_model_folder.txt" );

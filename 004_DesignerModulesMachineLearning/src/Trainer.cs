@@ -396,7 +396,7 @@ namespace Designer.Modules.MachineLearning
         /// containing "Double" makes "0.5" become a double. Text that fails to parse stays a
         /// string, and a null cell becomes an empty string.
         /// </summary>
-        private IReadOnlyDictionary<string, object>? GetParametersFromGrid()
+        private Dictionary<string, object>? GetParametersFromGrid()
         {
             var dict = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (DataGridViewRow row in dgvParameters.Rows)
