@@ -330,7 +330,7 @@ namespace Designer.Modules.PouEditor
             main.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
 
             var left = new TableLayoutPanel { Dock = DockStyle.Fill, RowCount = 4, ColumnCount = 1, Padding = new Padding(6) };
-            left.RowStyles.Add(new RowStyle(SizeType.Absolute, 72));
+            left.RowStyles.Add(new RowStyle(SizeType.Absolute, 104));
             left.RowStyles.Add(new RowStyle(SizeType.Absolute, 110f));
             left.RowStyles.Add(new RowStyle(SizeType.Percent, 45f));
             left.RowStyles.Add(new RowStyle(SizeType.Percent, 55f));

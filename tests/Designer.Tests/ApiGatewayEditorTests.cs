@@ -7,13 +7,9 @@ namespace Designer.Tests
 {
     public class ApiGatewayEditorTests : IDisposable
     {
-        private readonly string _folder = Path.Combine(Path.GetTempPath(), "designer-test-" + Guid.NewGuid().ToString("N"));
+        private readonly string _folder = UiHelpers.CreateProjectFolder("PLC1");
 
-        public void Dispose()
-        {
-            if (Directory.Exists(_folder))
-                Directory.Delete(_folder, true);
-        }
+        public void Dispose() => Directory.Delete(_folder, true);
 
         [Fact]
         public void ControllerSettingsSaveAndLoadBackApartFromTheStation()

@@ -1,0 +1,142 @@
+using System.IO;
+using System.Windows.Forms;
+using Designer.Modules.Communication;
+using Designer.Modules.Historian;
+using Designer.Modules.PouEditor;
+using Designer.Modules.Project;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using HistorianSettings = Designer.Modules.Historian.ClassIO.Historian;
+
+namespace Designer.Tests
+{
+    public class MainWindowTests : IDisposable
+    {
+        private readonly string _folder = UiHelpers.CreateProjectFolder("PLC1");
+        private readonly ProjectManager _manager;
+
+        public MainWindowTests()
+        {
+            _manager = new ProjectManager(_folder);
+        }
+
+        public void Dispose() => Directory.Delete(_folder, true);
+
+        private MainForm OpenMainWindow(string tabText)
+        {
+            var form = new MainForm(_manager);
+            form.Show();
+            var tabs = UiHelpers.Find<TabControl>(form);
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().First(p => p.Text == tabText);
+            Application.DoEvents();
+            return form;
+        }
+
+        [Fact]
+        public void PouEditorMigratesLegacyDocumentAndSavesAddedPou()
+        {
+            _manager.SaveControllerPouJsonText("PLC1", "{ \"digitalMode\": \"keepLast\", \"stProgram\": \"RUN;\" }");
+            using var form = OpenMainWindow("PLC1 POU");
+            var page = UiHelpers.Find<TabControl>(form).SelectedTab;
+            Assert.Equal("PLC1", Assert.IsType<PouEditorTabTag>(page.Tag).ControllerName);
+            var editor = (PouEditorControl)page.Controls[0];
+            Assert.False(editor.IsModified);
+
+            UiHelpers.ClickButton(editor, "+ Function");
+            Assert.True(editor.IsModified);
+            UiHelpers.ClickMenu(form, "&File", "&Save");
+
+            Assert.False(editor.IsModified);
+            var root = JObject.Parse(_manager.GetControllerPouJsonText("PLC1"));
+            Assert.Null(root["stProgram"]);
+            Assert.Equal("keepLast", (string?)root["digitalMode"]);
+            var pous = (JArray)root["pous"]!;
+            Assert.Equal(2, pous.Count);
+            Assert.Equal("Main", (string?)pous[0]["name"]);
+            Assert.Equal("RUN;", (string?)pous[0]["stProgram"]);
+            Assert.Equal("MyFC", (string?)pous[1]["name"]);
+            Assert.Equal("function", (string?)pous[1]["kind"]);
+        }
+
+        [Fact]
+        public void SharedHistorianShowsSummaryAndLinksAndSavesConfiguredSettings()
+        {
+            _manager.SaveSharedHistorianConfig(new ProjectHistorianConfig
+            {
+                PostgresHost = " ",
+                PostgresPort = 0,
+                PostgresDatabase = "plant",
+                SourceLinks = { new HistorianSourceLink { LocalTagName = "Pressure" }, null!, new HistorianSourceLink { LocalTagName = "Motor" } }
+            });
+            using var form = OpenMainWindow("Shared historian");
+            var editor = UiHelpers.Find<SharedHistorianEditor>(form);
+            Assert.Contains(UiHelpers.FindAll<Label>(editor), l => l.Text == "PostgreSQL: localhost:5432/plant");
+            Assert.Contains(UiHelpers.FindAll<Label>(editor), l => l.Text == "3 link(s)");
+            var grid = UiHelpers.Find<DataGridView>(editor);
+            Assert.Equal(new[] { "Pressure", "Motor" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
+
+            UiHelpers.DriveDialog<SharedHistorianSettingsDialog>(() => UiHelpers.Find<ToolStrip>(editor).Items[0].PerformClick(), dialog =>
+            {
+                UiHelpers.Find<TextBox>(dialog, t => t.Text == "localhost").Text = "db.plant";
+                UiHelpers.ClickButton(dialog, "OK");
+            });
+            Assert.True(editor.IsModified);
+            Assert.Contains(UiHelpers.FindAll<Label>(editor), l => l.Text == "PostgreSQL: db.plant:5432/plant");
+
+            UiHelpers.ClickMenu(form, "&File", "&Save");
+            Assert.False(editor.IsModified);
+            var saved = _manager.GetSharedHistorianConfig();
+            Assert.Equal("db.plant", saved.PostgresHost);
+            Assert.Equal(3, saved.SourceLinks.Count);
+        }
+
+        [Fact]
+        public void HistorianSettingsAreSavedOnOkOnly()
+        {
+            using var form = OpenMainWindow("Station1 API gateway");
+            void OpenDialog() => UiHelpers.ClickMenu(form, "&Tools", "&Historian settings...");
+            UiHelpers.DriveDialog<HistorianSettingsDialog>(OpenDialog, dialog =>
+            {
+                UiHelpers.Find<CheckBox>(dialog, c => c.Text == "Enable historian").Checked = true;
+                UiHelpers.ClickButton(dialog, "Cancel");
+                Assert.Null(dialog.ResultHistorian);
+            });
+            Assert.False(File.Exists(Path.Combine(_folder, "historian.json")));
+
+            _manager.SaveHistorian(new HistorianSettings { DatabaseType = "PostgreSQL", PostgresHost = "pg", RetentionDays = 7 });
+            UiHelpers.DriveDialog<HistorianSettingsDialog>(OpenDialog, dialog =>
+            {
+                Assert.Equal("7", UiHelpers.Find<NumericUpDown>(dialog, n => n.Maximum == 3650).Text);
+                UiHelpers.Find<CheckBox>(dialog, c => c.Text == "Enable historian").Checked = true;
+                UiHelpers.Find<ComboBox>(dialog, c => c.Items.Contains("SQLite")).SelectedItem = "SQLite";
+                UiHelpers.ClickButton(dialog, "OK");
+                Assert.True(dialog.ResultHistorian!.Enabled);
+            });
+
+            var saved = _manager.GetHistorian();
+            Assert.True(saved.Enabled);
+            Assert.Equal(7, saved.RetentionDays);
+            Assert.Equal("SQLite", saved.DatabaseType);
+            Assert.Null(saved.PostgresHost);
+        }
+
+        [Fact]
+        public void TagBrowserFilterKeepsTicksAndReturnsOnlyTickedTags()
+        {
+            OpcUaTagBrowserDialog.TagItem Item(string name) => new() { TagName = name, NodeId = "ns=2;s=IO." + name, DisplayName = name };
+            using var dialog = new OpcUaTagBrowserDialog(new[] { Item("Valve"), Item("Pump1"), Item("Pump2") });
+            var grid = UiHelpers.Find<DataGridView>(dialog);
+            Assert.Equal(new[] { "Pump1", "Pump2", "Valve" }, grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells["TagName"].Value));
+            grid.Rows[0].Cells["Selected"].Value = true;
+
+            UiHelpers.Find<TextBox>(dialog).Text = "  PUMP ";
+            Assert.Equal(2, grid.Rows.Count);
+            Assert.Equal(true, grid.Rows[0].Cells["Selected"].Value);
+            Assert.Equal("OPC UA Tag Browser - 2 found (1 selected)", dialog.Text);
+
+            var chosen = Assert.Single(dialog.GetSelectedTags());
+            Assert.Equal("Pump1", chosen.TagName);
+            Assert.Equal("ns=2;s=IO.Pump1", chosen.NodeId);
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System.IO;
+using System.Windows.Forms;
+
+namespace Designer.Tests
+{
+    /// <summary>Finds controls and drives menus and modal dialogs the way a user would.</summary>
+    internal static class UiHelpers
+    {
+        public static T Find<T>(Control root, Func<T, bool>? match = null) where T : Control =>
+            FindAll<T>(root).First(c => match == null || match(c));
+
+        public static IEnumerable<T> FindAll<T>(Control root) where T : Control
+        {
+            foreach (Control child in root.Controls)
+            {
+                if (child is T found)
+                    yield return found;
+                foreach (var nested in FindAll<T>(child))
+                    yield return nested;
+            }
+        }
+
+        public static void ClickMenu(Form form, string menu, string item) =>
+            form.MainMenuStrip!.Items.OfType<ToolStripMenuItem>().First(m => m.Text == menu)
+                .DropDownItems.OfType<ToolStripMenuItem>().First(i => i.Text == item).PerformClick();
+
+        /// <summary>
+        /// Calls open, which shows a modal dialog of that type, and runs inDialog on the dialog from
+        /// inside its modal loop. A failure in inDialog closes the dialog and is thrown here.
+        /// </summary>
+        public static void DriveDialog<TForm>(Action open, Action<TForm> inDialog) where TForm : Form
+        {
+            Exception? failure = null;
+            using var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (_, _) =>
+            {
+                var dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                try { inDialog(dialog); }
+                catch (Exception ex) { failure = ex; dialog.Close(); }
+            };
+            timer.Start();
+            open();
+            if (failure != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        public static void ClickButton(Control root, string text) => Find<Button>(root, b => b.Text == text).PerformClick();
+
+        /// <summary>A project folder in the temp directory with one station holding the named controllers.</summary>
+        public static string CreateProjectFolder(params string[] controllers)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "designer-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string names = string.Join(",", controllers.Select(c => $"\"{c}\""));
+            File.WriteAllText(Path.Combine(folder, "project.json"), $"{{\"Stations\":[{{\"Name\":\"Station1\",\"Controllers\":[{names}]}}]}}");
+            return folder;
+        }
+    }
+}
