@@ -19,6 +19,13 @@ namespace Designer.Modules.MachineLearning
         private System.Windows.Forms.TextBox txtModelFolder;
         private System.Windows.Forms.Button btnBrowseModelFolder;
         private System.Windows.Forms.Button btnLoadModels;
+        private System.Windows.Forms.Panel panelModelButtons;
+        private System.Windows.Forms.Button btnAddModel;
+        private System.Windows.Forms.Button btnConfigure;
+        private System.Windows.Forms.Button btnRemoveModel;
+        private System.Windows.Forms.Button btnRefreshModels;
+        private System.Windows.Forms.Button btnSaveConfig;
+        private System.Windows.Forms.Button btnLoadConfig;
         private System.Windows.Forms.DataGridView dgvModels;
         private System.Windows.Forms.DataGridViewTextBoxColumn colName;
         private System.Windows.Forms.DataGridViewTextBoxColumn colModelKind;
@@ -134,6 +141,13 @@ namespace Designer.Modules.MachineLearning
             txtModelFolder = new TextBox();
             btnBrowseModelFolder = new Button();
             btnLoadModels = new Button();
+            panelModelButtons = new Panel();
+            btnAddModel = new Button();
+            btnConfigure = new Button();
+            btnRemoveModel = new Button();
+            btnRefreshModels = new Button();
+            btnSaveConfig = new Button();
+            btnLoadConfig = new Button();
             tabConfigure = new TabPage();
             configTabControl = new TabControl();
             configTabModel = new TabPage();
@@ -212,6 +226,7 @@ namespace Designer.Modules.MachineLearning
             panel1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)dgvModels).BeginInit();
             panelModelFolder.SuspendLayout();
+            panelModelButtons.SuspendLayout();
             tabConfigure.SuspendLayout();
             configTabControl.SuspendLayout();
             configTabModel.SuspendLayout();
@@ -252,6 +267,7 @@ namespace Designer.Modules.MachineLearning
             // tabModels
             // 
             tabModels.Controls.Add(panel1);
+            tabModels.Controls.Add(panelModelButtons);
             tabModels.Controls.Add(panelModelFolder);
             tabModels.Location = new Point(4, 24);
             tabModels.Name = "tabModels";
@@ -378,6 +394,80 @@ namespace Designer.Modules.MachineLearning
             btnLoadModels.Text = "Load models";
             btnLoadModels.UseVisualStyleBackColor = true;
             btnLoadModels.Click += BtnLoadModels_Click;
+            // 
+            // panelModelButtons
+            // 
+            panelModelButtons.Controls.Add(btnAddModel);
+            panelModelButtons.Controls.Add(btnConfigure);
+            panelModelButtons.Controls.Add(btnRemoveModel);
+            panelModelButtons.Controls.Add(btnRefreshModels);
+            panelModelButtons.Controls.Add(btnSaveConfig);
+            panelModelButtons.Controls.Add(btnLoadConfig);
+            panelModelButtons.Dock = DockStyle.Bottom;
+            panelModelButtons.Location = new Point(6, 477);
+            panelModelButtons.Name = "panelModelButtons";
+            panelModelButtons.Size = new Size(707, 40);
+            panelModelButtons.TabIndex = 3;
+            // 
+            // btnAddModel
+            // 
+            btnAddModel.Location = new Point(0, 8);
+            btnAddModel.Name = "btnAddModel";
+            btnAddModel.Size = new Size(80, 25);
+            btnAddModel.TabIndex = 0;
+            btnAddModel.Text = "Add";
+            btnAddModel.UseVisualStyleBackColor = true;
+            btnAddModel.Click += BtnAddModel_Click;
+            // 
+            // btnConfigure
+            // 
+            btnConfigure.Location = new Point(86, 8);
+            btnConfigure.Name = "btnConfigure";
+            btnConfigure.Size = new Size(80, 25);
+            btnConfigure.TabIndex = 1;
+            btnConfigure.Text = "Configure";
+            btnConfigure.UseVisualStyleBackColor = true;
+            btnConfigure.Click += BtnConfigure_Click;
+            // 
+            // btnRemoveModel
+            // 
+            btnRemoveModel.Location = new Point(172, 8);
+            btnRemoveModel.Name = "btnRemoveModel";
+            btnRemoveModel.Size = new Size(80, 25);
+            btnRemoveModel.TabIndex = 2;
+            btnRemoveModel.Text = "Remove";
+            btnRemoveModel.UseVisualStyleBackColor = true;
+            btnRemoveModel.Click += BtnRemoveModel_Click;
+            // 
+            // btnRefreshModels
+            // 
+            btnRefreshModels.Location = new Point(258, 8);
+            btnRefreshModels.Name = "btnRefreshModels";
+            btnRefreshModels.Size = new Size(80, 25);
+            btnRefreshModels.TabIndex = 3;
+            btnRefreshModels.Text = "Refresh";
+            btnRefreshModels.UseVisualStyleBackColor = true;
+            btnRefreshModels.Click += BtnRefreshModels_Click;
+            // 
+            // btnSaveConfig
+            // 
+            btnSaveConfig.Location = new Point(344, 8);
+            btnSaveConfig.Name = "btnSaveConfig";
+            btnSaveConfig.Size = new Size(110, 25);
+            btnSaveConfig.TabIndex = 4;
+            btnSaveConfig.Text = "Save config...";
+            btnSaveConfig.UseVisualStyleBackColor = true;
+            btnSaveConfig.Click += BtnSaveConfig_Click;
+            // 
+            // btnLoadConfig
+            // 
+            btnLoadConfig.Location = new Point(460, 8);
+            btnLoadConfig.Name = "btnLoadConfig";
+            btnLoadConfig.Size = new Size(110, 25);
+            btnLoadConfig.TabIndex = 5;
+            btnLoadConfig.Text = "Load config...";
+            btnLoadConfig.UseVisualStyleBackColor = true;
+            btnLoadConfig.Click += BtnLoadConfig_Click;
             // 
             // tabConfigure
             // 
@@ -1088,6 +1178,7 @@ namespace Designer.Modules.MachineLearning
             ((System.ComponentModel.ISupportInitialize)dgvModels).EndInit();
             panelModelFolder.ResumeLayout(false);
             panelModelFolder.PerformLayout();
+            panelModelButtons.ResumeLayout(false);
             tabConfigure.ResumeLayout(false);
             configTabControl.ResumeLayout(false);
             configTabModel.ResumeLayout(false);

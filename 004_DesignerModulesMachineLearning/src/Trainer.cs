@@ -263,8 +263,12 @@ namespace Designer.Modules.MachineLearning
             dgvModels.Rows.Clear();
             foreach (var c in _modelConfigs)
             {
-                var idx = dgvModels.Rows.Add();
-                var row = dgvModels.Rows[idx];
+                // Every row-based handler reads the config back through this Tag, so the row and
+                // the list entry are the same object. It is set before the row is added, because
+                // adding the first row selects it and the selection handlers read the Tag.
+                var newRow = new DataGridViewRow { Tag = c };
+                newRow.CreateCells(dgvModels);
+                var row = dgvModels.Rows[dgvModels.Rows.Add(newRow)];
                 row.Cells[0].Value = c.Name;
                 row.Cells[1].Value = c.ModelKindId;
                 // Only the file name is shown, while the config keeps the full path.
@@ -276,9 +280,6 @@ namespace Designer.Modules.MachineLearning
                     : string.Join(", ", c.InputDataSources);
                 row.Cells[4].Value = c.OutputDataSource;
                 row.Cells[5].Value = c.Enabled;
-                // Every row-based handler reads the config back through this Tag, so the row and
-                // the list entry are the same object.
-                row.Tag = c;
             }
         }
 

@@ -1,6 +1,9 @@
 using System.IO;
 using System.Windows.Forms;
 
+// Windows Forms runs on one thread, and a modal dialog disables every open window, so the tests run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Designer.Tests
 {
     /// <summary>Finds controls and drives menus and modal dialogs the way a user would.</summary>
@@ -47,7 +50,14 @@ namespace Designer.Tests
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
-        public static void ClickButton(Control root, string text) => Find<Button>(root, b => b.Text == text).PerformClick();
+        public static void ClickButton(Control root, string text)
+        {
+            Application.DoEvents();
+            var button = Find<Button>(root, b => b.Text == text);
+            if (!button.Visible || !button.Enabled)
+                throw new InvalidOperationException($"The button '{text}' can't be clicked now.");
+            button.PerformClick();
+        }
 
         /// <summary>A project folder in the temp directory with one station holding the named controllers.</summary>
         public static string CreateProjectFolder(params string[] controllers)
