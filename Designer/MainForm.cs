@@ -3,6 +3,8 @@
  * gateway editors of each station and of its controllers, a POU editor for each controller, the
  * shared historian editor and the machine-learning panel. Each editor tab carries its tab tag, and
  * the editor is made from that tag. File > Save writes every modified editor back to the project.
+ * Given a controller endpoint, it keeps a sync session with that controller and shows the session
+ * state and the latest tag values in a status bar.
  */
 using System.Drawing;
 using System.Windows.Forms;
@@ -11,6 +13,7 @@ using Designer.Modules.Historian;
 using Designer.Modules.MachineLearning;
 using Designer.Modules.PouEditor;
 using Designer.Modules.Project;
+using Designer.Modules.Simulator;
 
 namespace Designer
 {
@@ -19,8 +22,11 @@ namespace Designer
         private readonly ProjectManager _projectManager;
         private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly SharedHistorianEditor _sharedHistorianEditor = new SharedHistorianEditor();
+        private readonly ToolStripStatusLabel _controllerStatus = new ToolStripStatusLabel();
+        private readonly SortedDictionary<string, int> _controllerValues = new SortedDictionary<string, int>();
 
-        public MainForm(ProjectManager projectManager)
+        /// <param name="controllerEndpoint">host:port of a controller to sync with, or null for none.</param>
+        public MainForm(ProjectManager projectManager, string? controllerEndpoint = null)
         {
             _projectManager = projectManager;
             Text = "Designer - " + projectManager.ProjectFolder;
@@ -53,6 +59,42 @@ namespace Designer
 
             Controls.Add(_tabs);
             Controls.Add(menu);
+            if (controllerEndpoint != null)
+                SyncWithController(controllerEndpoint);
+        }
+
+        private void SyncWithController(string endpoint)
+        {
+            int colon = endpoint.LastIndexOf(':');
+            string host = endpoint.Substring(0, colon);
+            int port = int.Parse(endpoint.Substring(colon + 1));
+            var statusStrip = new StatusStrip();
+            statusStrip.Items.Add(_controllerStatus);
+            Controls.Add(statusStrip);
+
+            var client = new ControllerSyncClient();
+            string state = "";
+            void ShowStatus() => _controllerStatus.Text = $"Controller {endpoint}: {state}" +
+                (_controllerValues.Count > 0 ? "  |  " + string.Join(", ", _controllerValues.Select(v => $"{v.Key}={v.Value}")) : "");
+            // The client raises its events on its own threads.
+            void OnUiThread(Action action)
+            {
+                if (IsHandleCreated && !IsDisposed)
+                    BeginInvoke(action);
+            }
+            client.StateChanged += (newState, message) => OnUiThread(() =>
+            {
+                state = message == null ? newState.ToString() : $"{newState} ({message})";
+                ShowStatus();
+            });
+            client.ValuesUpdated += values => OnUiThread(() =>
+            {
+                foreach (var value in values)
+                    _controllerValues[value.Tag] = value.Value;
+                ShowStatus();
+            });
+            Shown += async (_, _) => await client.ConnectAsync(host, port, bidirectional: true);
+            FormClosing += (_, _) => client.Dispose();
         }
 
         /// <summary>

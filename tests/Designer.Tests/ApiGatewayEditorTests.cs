@@ -12,7 +12,7 @@ namespace Designer.Tests
         public void Dispose() => Directory.Delete(_folder, true);
 
         [Fact]
-        public void ControllerSettingsSaveAndLoadBackApartFromTheStation()
+        public void ControllerSettingsSaveAndLoadBackApartFromTheStation() => UiHelpers.OnUiThread(() =>
         {
             var manager = new ProjectManager(_folder);
             manager.SaveApiGatewayConfig("Station1", new ApiGatewayConfig { RestListenUrl = "http://station:8080/" });
@@ -49,6 +49,6 @@ namespace Designer.Tests
             var station = manager.GetApiGatewayConfig("Station1");
             Assert.Equal("http://station:8080/", station.RestListenUrl);
             Assert.False(station.RestEnabled);
-        }
+        });
     }
 }

@@ -23,19 +23,8 @@ namespace Designer.Tests
             "a,b,y\n" + string.Join("\n", Enumerable.Range(0, 25).Select(i => (A: i % 5, B: i / 5))
                 .Select(p => $"{p.A},{p.B},{2 * p.A - 3 * p.B + 7}"));
 
-        private static void WaitUntil(Func<bool> condition)
-        {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (!condition())
-            {
-                Assert.True(DateTime.UtcNow < deadline, "Timed out.");
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
-        }
-
         [Fact]
-        public void TrainerButtonsConfigureTrainPredictAndRemoveModels()
+        public void TrainerButtonsConfigureTrainPredictAndRemoveModels() => UiHelpers.OnUiThread(() =>
         {
             Directory.CreateDirectory(MLPaths.TrainedDataFolder);
             File.WriteAllText(Path.Combine(MLPaths.TrainedDataFolder, "line.csv"), LineCsv());
@@ -71,7 +60,7 @@ namespace Designer.Tests
             tabs.SelectedTab = Named<TabPage>("tabTraining");
             UiHelpers.ClickButton(trainer, "Run training");
             var log = Named<TextBox>("lstLog");
-            WaitUntil(() => Named<Button>("btnRun").Enabled);
+            UiHelpers.WaitUntil(() => Named<Button>("btnRun").Enabled);
             Assert.Contains("3000 epochs", log.Text);
             string modelPath = Path.Combine(MLPaths.TrainedModelSaveFolder, "linear_regression.zip");
             Assert.Contains("Model saved to " + modelPath, log.Text);
@@ -84,7 +73,7 @@ namespace Designer.Tests
             values.Rows[1].Cells[1].Value = "1";
             UiHelpers.ClickButton(trainer, "Run prediction");
             var output = Named<TextBox>("txtValidationOutput");
-            WaitUntil(() => output.Text.Length > 0);
+            UiHelpers.WaitUntil(() => output.Text.Length > 0);
             Assert.Equal(13.0, double.Parse(output.Text), 2);
 
             tabs.SelectedTab = Named<TabPage>("tabModels");
@@ -94,7 +83,7 @@ namespace Designer.Tests
             Assert.Equal(1, models.Rows.Count);
             // The configurator follows the remaining row, whose mapping it shows.
             Assert.Equal("a", inputs.Rows[0].Cells[1].Value);
-        }
+        });
 
         [Fact]
         public async Task StopTrainingEndsALongRunAndBlocksNoOtherRun()

@@ -33,7 +33,7 @@ namespace Designer.Tests
         }
 
         [Fact]
-        public void PouEditorMigratesLegacyDocumentAndSavesAddedPou()
+        public void PouEditorMigratesLegacyDocumentAndSavesAddedPou() => UiHelpers.OnUiThread(() =>
         {
             _manager.SaveControllerPouJsonText("PLC1", "{ \"digitalMode\": \"keepLast\", \"stProgram\": \"RUN;\" }");
             using var form = OpenMainWindow("PLC1 POU");
@@ -56,10 +56,10 @@ namespace Designer.Tests
             Assert.Equal("RUN;", (string?)pous[0]["stProgram"]);
             Assert.Equal("MyFC", (string?)pous[1]["name"]);
             Assert.Equal("function", (string?)pous[1]["kind"]);
-        }
+        });
 
         [Fact]
-        public void SharedHistorianShowsSummaryAndLinksAndSavesConfiguredSettings()
+        public void SharedHistorianShowsSummaryAndLinksAndSavesConfiguredSettings() => UiHelpers.OnUiThread(() =>
         {
             _manager.SaveSharedHistorianConfig(new ProjectHistorianConfig
             {
@@ -88,10 +88,10 @@ namespace Designer.Tests
             var saved = _manager.GetSharedHistorianConfig();
             Assert.Equal("db.plant", saved.PostgresHost);
             Assert.Equal(3, saved.SourceLinks.Count);
-        }
+        });
 
         [Fact]
-        public void HistorianSettingsAreSavedOnOkOnly()
+        public void HistorianSettingsAreSavedOnOkOnly() => UiHelpers.OnUiThread(() =>
         {
             using var form = OpenMainWindow("Station1 API gateway");
             void OpenDialog() => UiHelpers.ClickMenu(form, "&Tools", "&Historian settings...");
@@ -118,10 +118,10 @@ namespace Designer.Tests
             Assert.Equal(7, saved.RetentionDays);
             Assert.Equal("SQLite", saved.DatabaseType);
             Assert.Null(saved.PostgresHost);
-        }
+        });
 
         [Fact]
-        public void TagBrowserFilterKeepsTicksAndReturnsOnlyTickedTags()
+        public void TagBrowserFilterKeepsTicksAndReturnsOnlyTickedTags() => UiHelpers.OnUiThread(() =>
         {
             OpcUaTagBrowserDialog.TagItem Item(string name) => new() { TagName = name, NodeId = "ns=2;s=IO." + name, DisplayName = name };
             using var dialog = new OpcUaTagBrowserDialog(new[] { Item("Valve"), Item("Pump1"), Item("Pump2") });
@@ -137,6 +137,6 @@ namespace Designer.Tests
             var chosen = Assert.Single(dialog.GetSelectedTags());
             Assert.Equal("Pump1", chosen.TagName);
             Assert.Equal("ns=2;s=IO.Pump1", chosen.NodeId);
-        }
+        });
     }
 }

@@ -1,7 +1,9 @@
+using System.Collections.Concurrent;
 using System.IO;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 
-// Windows Forms runs on one thread, and a modal dialog disables every open window, so the tests run one at a time.
+// A modal dialog disables every open window, so the tests run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Designer.Tests
@@ -9,6 +11,55 @@ namespace Designer.Tests
     /// <summary>Finds controls and drives menus and modal dialogs the way a user would.</summary>
     internal static class UiHelpers
     {
+        private static readonly BlockingCollection<Action> UiWork = StartUiThread();
+
+        /// <summary>
+        /// Mono's Windows Forms posts every await's continuation to the thread that made the first
+        /// control, so all window work runs on one thread of its own, with awaits resuming through
+        /// its message loop as they do in the program.
+        /// </summary>
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                foreach (var action in work.GetConsumingEnumerable())
+                    action();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>Runs a test that makes controls on the window thread and rethrows what fails there.</summary>
+        public static void OnUiThread(Action test)
+        {
+            ExceptionDispatchInfo? failure = null;
+            using var done = new ManualResetEventSlim();
+            UiWork.Add(() =>
+            {
+                try { test(); }
+                catch (Exception ex) { failure = ExceptionDispatchInfo.Capture(ex); }
+                finally { done.Set(); }
+            });
+            done.Wait();
+            failure?.Throw();
+        }
+
+        /// <summary>Pumps the window thread's messages until the condition holds.</summary>
+        public static void WaitUntil(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > deadline)
+                    throw new TimeoutException("The condition did not hold within 30 seconds.");
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
         public static T Find<T>(Control root, Func<T, bool>? match = null) where T : Control =>
             FindAll<T>(root).First(c => match == null || match(c));
 
@@ -47,7 +98,7 @@ namespace Designer.Tests
             timer.Start();
             open();
             if (failure != null)
-                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+                ExceptionDispatchInfo.Capture(failure).Throw();
         }
 
         public static void ClickButton(Control root, string text)
