@@ -22,8 +22,6 @@ namespace Designer
         private readonly ProjectManager _projectManager;
         private readonly TabControl _tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly SharedHistorianEditor _sharedHistorianEditor = new SharedHistorianEditor();
-        private readonly ToolStripStatusLabel _controllerStatus = new ToolStripStatusLabel();
-        private readonly SortedDictionary<string, int> _controllerValues = new SortedDictionary<string, int>();
 
         /// <param name="controllerEndpoint">host:port of a controller to sync with, or null for none.</param>
         public MainForm(ProjectManager projectManager, string? controllerEndpoint = null)
@@ -68,14 +66,16 @@ namespace Designer
             int colon = endpoint.LastIndexOf(':');
             string host = endpoint.Substring(0, colon);
             int port = int.Parse(endpoint.Substring(colon + 1));
+            var controllerStatus = new ToolStripStatusLabel();
+            var controllerValues = new SortedDictionary<string, int>();
             var statusStrip = new StatusStrip();
-            statusStrip.Items.Add(_controllerStatus);
+            statusStrip.Items.Add(controllerStatus);
             Controls.Add(statusStrip);
 
             var client = new ControllerSyncClient();
             string state = "";
-            void ShowStatus() => _controllerStatus.Text = $"Controller {endpoint}: {state}" +
-                (_controllerValues.Count > 0 ? "  |  " + string.Join(", ", _controllerValues.Select(v => $"{v.Key}={v.Value}")) : "");
+            void ShowStatus() => controllerStatus.Text = $"Controller {endpoint}: {state}" +
+                (controllerValues.Count > 0 ? "  |  " + string.Join(", ", controllerValues.Select(v => $"{v.Key}={v.Value}")) : "");
             // The client raises its events on its own threads.
             void OnUiThread(Action action)
             {
@@ -90,7 +90,7 @@ namespace Designer
             client.ValuesUpdated += values => OnUiThread(() =>
             {
                 foreach (var value in values)
-                    _controllerValues[value.Tag] = value.Value;
+                    controllerValues[value.Tag] = value.Value;
                 ShowStatus();
             });
             Shown += async (_, _) => await client.ConnectAsync(host, port, bidirectional: true);
