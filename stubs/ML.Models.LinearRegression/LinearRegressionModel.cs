@@ -49,7 +49,7 @@ namespace ML.Models.LinearRegression
         public Task Initialize(IModelContext context, IReadOnlyDictionary<string, object?> parameters)
         {
             _context = context;
-            _parameters = new Dictionary<string, object?>(parameters.ToDictionary(p => p.Key, p => p.Value), StringComparer.OrdinalIgnoreCase);
+            _parameters = parameters.ToDictionary(p => p.Key, p => p.Value, StringComparer.OrdinalIgnoreCase);
             return Task.CompletedTask;
         }
 
