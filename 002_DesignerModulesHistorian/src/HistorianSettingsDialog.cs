@@ -280,6 +280,8 @@ namespace Designer.Modules.Historian
             };
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 160F));
             layout.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            layout.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+            layout.RowStyles.Add(new RowStyle(SizeType.Percent, 100F));
 
             // Database type selection
             layout.Controls.Add(new Label { Text = "Database type:", AutoSize = true }, 0, 0);

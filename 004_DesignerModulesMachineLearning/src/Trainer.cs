@@ -93,7 +93,7 @@ namespace Designer.Modules.MachineLearning
             // follows.
             configCategoryCombo.SelectedIndex = 0;
             RefreshConfigModelKindList();
-            panelModelFolder.Resize += (_, _) =>
+            EventHandler keepModelFolderButtonsClear = (_, _) =>
             {
                 // Space kept right of the text box for two buttons and three 8-pixel gaps. With a
                 // client width of 707, Left 98 and buttons 107 and 118 wide, reserved is 249 and
@@ -102,6 +102,8 @@ namespace Designer.Modules.MachineLearning
                 int reserved = 8 + btnBrowseModelFolder.Width + 8 + btnLoadModels.Width + 8;
                 txtModelFolder.Width = Math.Max(120, Math.Min(240, panelModelFolder.ClientSize.Width - txtModelFolder.Left - reserved));
             };
+            panelModelFolder.Resize += keepModelFolderButtonsClear;
+            keepModelFolderButtonsClear(panelModelFolder, EventArgs.Empty);
             configCategoryCombo.SelectedIndexChanged += (_, _) => RefreshConfigModelKindList();
             configModelKindCombo.SelectedIndexChanged += (_, _) =>
             {

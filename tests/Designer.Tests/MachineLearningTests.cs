@@ -36,6 +36,7 @@ namespace Designer.Tests
             T Named<T>(string name) where T : Control => UiHelpers.Find<T>(trainer, c => c.Name == name);
             var tabs = Named<TabControl>("mainTabControl");
             var models = Named<DataGridView>("dgvModels");
+            Assert.True(Named<TextBox>("txtModelFolder").Right < Named<Button>("btnBrowseModelFolder").Left);
 
             UiHelpers.ClickButton(trainer, "Add");
             tabs.SelectedTab = Named<TabPage>("tabModels");

@@ -107,6 +107,8 @@ namespace Designer.Tests
             UiHelpers.DriveDialog<HistorianSettingsDialog>(OpenDialog, dialog =>
             {
                 Assert.Equal("7", UiHelpers.Find<NumericUpDown>(dialog, n => n.Maximum == 3650).Text);
+                var password = UiHelpers.Find<TextBox>(dialog, t => t.UseSystemPasswordChar);
+                Assert.True(password.Bottom <= password.Parent!.ClientSize.Height);
                 UiHelpers.Find<CheckBox>(dialog, c => c.Text == "Enable historian").Checked = true;
                 UiHelpers.Find<ComboBox>(dialog, c => c.Items.Contains("SQLite")).SelectedItem = "SQLite";
                 UiHelpers.ClickButton(dialog, "OK");
