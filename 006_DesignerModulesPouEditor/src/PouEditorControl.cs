@@ -85,11 +85,6 @@ namespace Designer.Modules.PouEditor
         const string KindProgram = "program";
         const string KindFunction = "function";
 
-        const int EmGetFirstVisibleLine = 0x00CE;
-
-        [DllImport("user32.dll", CharSet = CharSet.Auto)]
-        private static extern int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
-
         // Controls built by InitializeComponent.
         private ListBox _pouList = null!;
         private ListBox _tagList = null!;
@@ -439,6 +434,8 @@ namespace Designer.Modules.PouEditor
                 UpdateCaretStatus();
             };
             _editor.Scroll += (_, _) => _lineGutter?.Invalidate();
+            // Formatting applied before or while the handle is made is lost, so it is posted.
+            _editor.HandleCreated += (_, _) => BeginInvoke(new Action(ApplyHighlightIfNeeded));
 
             _editor.KeyDown += Editor_KeyDown;
             _editor.KeyUp += (_, _) => UpdateCaretStatus();
@@ -497,7 +494,9 @@ namespace Designer.Modules.PouEditor
 
         private void ApplyHighlightIfNeeded()
         {
-            if (_editor == null)
+            // Formatting applied before the editor has a window handle is lost; the HandleCreated
+            // handler applies it later.
+            if (_editor == null || !_editor.IsHandleCreated)
                 return;
 
             var t = _editor.Text ?? string.Empty;
@@ -573,9 +572,9 @@ namespace Designer.Modules.PouEditor
                 return;
 
             g.Clear(_lineGutter.BackColor);
-            // EM_GETFIRSTVISIBLELINE returns the zero-based index of the top visible line, so
-            // numbering follows the scroll position.
-            int first = SendMessage(_editor.Handle, EmGetFirstVisibleLine, 0, 0);
+            // The line under the client area's top-left corner is the zero-based index of the top
+            // visible line, so numbering follows the scroll position.
+            int first = _editor.GetLineFromCharIndex(_editor.GetCharIndexFromPosition(new Point(1, 1)));
             if (first < 0)
                 first = 0;
             int lineCount = string.IsNullOrEmpty(_editor.Text) ? 1 : _editor.Lines.Length;
@@ -585,7 +584,8 @@ namespace Designer.Modules.PouEditor
 
             using var brush = new SolidBrush(SystemColors.GrayText);
             using var fmt = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Near };
-            float y = 0;
+            // The top line's own offset is negative while it is partly scrolled out of view.
+            float y = _editor.GetPositionFromCharIndex(_editor.GetFirstCharIndexFromLine(first)).Y;
             int w = _lineGutter.Width - 6;
             for (int i = 0; i < visibleRows; i++)
             {
@@ -627,6 +627,8 @@ namespace Designer.Modules.PouEditor
             {
                 _loadingSelection = false;
             }
+            _lineGutter.Invalidate();
+            UpdateCaretStatus();
         }
 
         private void OnNameOrKindChanged()

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using Designer.Modules.Communication;
@@ -41,9 +42,13 @@ namespace Designer.Tests
             Assert.Equal("PLC1", Assert.IsType<PouEditorTabTag>(page.Tag).ControllerName);
             var editor = (PouEditorControl)page.Controls[0];
             Assert.False(editor.IsModified);
+            var text = UiHelpers.Find<RichTextBox>(editor);
+            text.Select(0, 3);
+            Assert.Equal(Color.FromArgb(0x56, 0x9C, 0xD6).ToArgb(), text.SelectionColor.ToArgb());
 
             UiHelpers.ClickButton(editor, "+ Function");
             Assert.True(editor.IsModified);
+            Assert.Equal("Line 1, Col 1  |  2 line(s)", UiHelpers.Find<Label>(editor, l => l.Text.StartsWith("Line ")).Text);
             UiHelpers.ClickMenu(form, "&File", "&Save");
 
             Assert.False(editor.IsModified);
@@ -56,6 +61,51 @@ namespace Designer.Tests
             Assert.Equal("RUN;", (string?)pous[0]["stProgram"]);
             Assert.Equal("MyFC", (string?)pous[1]["name"]);
             Assert.Equal("function", (string?)pous[1]["kind"]);
+        });
+
+        [Fact]
+        public void PouEditorRenamesAndRekindsPouButKeepsTheLastOne() => UiHelpers.OnUiThread(() =>
+        {
+            _manager.SaveControllerPouJsonText("PLC1", "{ \"pous\": [ { \"name\": \"Main\", \"kind\": \"program\", \"stProgram\": \"RUN;\" } ] }");
+            using var form = OpenMainWindow("PLC1 POU");
+            var editor = UiHelpers.Find<PouEditorControl>(form);
+            UiHelpers.Find<TextBox>(editor).Text = "Conveyor";
+            UiHelpers.Find<ComboBox>(editor, c => c.Items.Contains("Function code")).SelectedItem = "Function code";
+
+            UiHelpers.DriveDialog<Form>(() => UiHelpers.ClickButton(editor, "Remove"), box =>
+            {
+                Assert.Equal("POU Editor", box.Text);
+                box.Close();
+            });
+            UiHelpers.ClickMenu(form, "&File", "&Save");
+
+            var pou = Assert.Single((JArray)JObject.Parse(_manager.GetControllerPouJsonText("PLC1"))["pous"]!);
+            Assert.Equal("Conveyor", (string?)pou["name"]);
+            Assert.Equal("function", (string?)pou["kind"]);
+            Assert.Equal("RUN;", (string?)pou["stProgram"]);
+        });
+
+        [Fact]
+        public void PouEditorInsertsBracketTagRunAndCallButRefusesOtherAddresses() => UiHelpers.OnUiThread(() =>
+        {
+            Directory.CreateDirectory(Path.Combine(_folder, "controllers", "PLC1"));
+            File.WriteAllText(Path.Combine(_folder, "controllers", "PLC1", "tag_tables.json"),
+                "[{\"Name\":\"IO\",\"Tags\":[{\"Name\":\"Start\",\"Address\":\" di [ 4 ] \"},{\"Name\":\"Setpoint\",\"Address\":\"%MW10\"}]}]");
+            using var form = OpenMainWindow("PLC1 POU");
+            var editor = UiHelpers.Find<PouEditorControl>(form);
+            var text = UiHelpers.Find<RichTextBox>(editor);
+            var tags = UiHelpers.FindAll<ListBox>(editor).Last();
+            text.Text = "";
+
+            tags.SelectedIndex = 0;
+            UiHelpers.ClickButton(editor, "Insert selected tag");
+            UiHelpers.ClickButton(editor, "Insert RUN");
+            UiHelpers.ClickButton(editor, "Insert call");
+            Assert.Equal("DI[4]RUNMain;", text.Text);
+
+            tags.SelectedIndex = 1;
+            UiHelpers.DriveDialog<Form>(() => UiHelpers.ClickButton(editor, "Insert selected tag"), box => box.Close());
+            Assert.Equal("DI[4]RUNMain;", text.Text);
         });
 
         [Fact]

@@ -88,7 +88,7 @@ namespace Designer.Tests
             using var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (_, _) =>
             {
-                var dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible);
+                var dialog = Application.OpenForms.OfType<TForm>().FirstOrDefault(f => f.Visible && f.Modal);
                 if (dialog == null)
                     return;
                 timer.Stop();
