@@ -434,7 +434,8 @@ namespace Designer.Modules.PouEditor
                 UpdateCaretStatus();
             };
             _editor.Scroll += (_, _) => _lineGutter?.Invalidate();
-            // Formatting applied before or while the handle is made is lost, so it is posted.
+            // Posted rather than run here, because Mono also drops formatting applied while the
+            // handle is being created.
             _editor.HandleCreated += (_, _) => BeginInvoke(new Action(ApplyHighlightIfNeeded));
 
             _editor.KeyDown += Editor_KeyDown;
