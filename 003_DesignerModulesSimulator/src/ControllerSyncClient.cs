@@ -138,7 +138,10 @@ public sealed class ControllerSyncClient : IDisposable
         }
         catch (Exception ex)
         {
-            SetState(ControllerSyncSessionState.Error, ex.Message);
+            // Disconnect cancels the token before it closes the socket, so what the read throws
+            // then is the deliberate end of the session and no failure.
+            if (!token.IsCancellationRequested)
+                SetState(ControllerSyncSessionState.Error, ex.Message);
         }
         finally
         {

@@ -83,10 +83,16 @@ namespace Designer.Tests
         public async Task WriteRequestIsRefusedWhileNotConnected()
         {
             using var client = new ControllerSyncClient();
+            var states = new List<ControllerSyncSessionState>();
+            client.StateChanged += (state, _) => { lock (states) states.Add(state); };
             Assert.False(await client.SendWriteRequestAsync("Motor", 1));
+            Assert.True(await client.ConnectAsync("127.0.0.1", _port, bidirectional: true));
             Assert.True(await client.ConnectAsync("127.0.0.1", _port, bidirectional: true));
             client.Disconnect();
             Assert.False(await client.SendWriteRequestAsync("Motor", 1));
+            // A deliberate reconnect or disconnect is no failure.
+            lock (states)
+                Assert.DoesNotContain(ControllerSyncSessionState.Error, states);
         }
 
         [Fact]
