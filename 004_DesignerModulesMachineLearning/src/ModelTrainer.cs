@@ -90,11 +90,18 @@ namespace Designer.Modules.MachineLearning
 
             // A new context for every run means StopTraining reaches only the most recent run.
             _context = new AppModelContext(log);
+            // The stored task starts with Initialize, so a second run is refused while the first
+            // is still initializing.
+            _trainTask = InitializeAndTrain(_selectedModel, _context);
+            await _trainTask.ConfigureAwait(true);
+
             // Initialize must finish before Train is called; ConfigureAwait(true) resumes on the
             // captured synchronization context.
-            await _selectedModel.Initialize(_context, parameters).ConfigureAwait(true);
-            _trainTask = _selectedModel.Train();
-            await _trainTask.ConfigureAwait(true);
+            async Task InitializeAndTrain(IModel model, AppModelContext context)
+            {
+                await model.Initialize(context, parameters).ConfigureAwait(true);
+                await model.Train().ConfigureAwait(true);
+            }
         }
 
         /// <summary>
@@ -141,11 +148,11 @@ namespace Designer.Modules.MachineLearning
 
             // Example: selecting C:\Work\Models also adds C:\Work\bin\Debug\Models and
             // C:\Work\bin\Release\Models; trimming separators first lets a trailing slash still
-            // match "Models".
+            // match "Models" and still give C:\Work as the parent.
             if (!string.IsNullOrWhiteSpace(selectedDirectory) &&
                 string.Equals(Path.GetFileName(selectedDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)), "Models", StringComparison.OrdinalIgnoreCase))
             {
-                string? parent = Path.GetDirectoryName(selectedDirectory);
+                string? parent = Path.GetDirectoryName(selectedDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
                 if (!string.IsNullOrWhiteSpace(parent))
                 {
                     directories.Add(Path.Combine(parent, "bin", "Debug", "Models"));

@@ -550,10 +550,15 @@ namespace Designer.Modules.MachineLearning
                     dgvValidationInputs.Rows.Add(im.InputName, "");
             }
             // Fills the model path from the config's TrainedDataPath only when the box is empty,
-            // so a file the user picked is never overwritten.
-            if (string.IsNullOrWhiteSpace(txtValidationTrainedModelPath.Text) && !string.IsNullOrWhiteSpace(config?.TrainedDataPath))
-                txtValidationTrainedModelPath.Text = config.TrainedDataPath;
+            // so a file the user picked is never overwritten, and only when that path is a trained
+            // model rather than training data such as a CSV.
+            if (string.IsNullOrWhiteSpace(txtValidationTrainedModelPath.Text) && IsTrainedModelFile(config?.TrainedDataPath))
+                txtValidationTrainedModelPath.Text = config!.TrainedDataPath;
         }
+
+        /// <summary>True for the trained model files that Select... offers (.zip, .mlnet).</summary>
+        private static bool IsTrainedModelFile(string? path) =>
+            path != null && (path.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) || path.EndsWith(".mlnet", StringComparison.OrdinalIgnoreCase));
 
         /// <summary>
         /// Gathers typed inputs from the validation grid, resolves a trained model file and shows
@@ -690,9 +695,9 @@ namespace Designer.Modules.MachineLearning
         /// Turns the selected path into an existing file or returns null, checking candidates in a
         /// fixed order. The text box path is used as given if it is rooted and exists; otherwise
         /// its file name is looked up in the save folder and then the data folder. Only after that
-        /// does the config's TrainedDataPath go through the same search. For example, a box holding
-        /// "C:\old\m.zip" that no longer exists falls through to a lookup of "&lt;save
-        /// folder&gt;\m.zip".
+        /// does the config's TrainedDataPath go through the same search, when it names a trained
+        /// model file. For example, a box holding "C:\old\m.zip" that no longer exists falls
+        /// through to a lookup of "&lt;save folder&gt;\m.zip".
         /// </summary>
         private string? ResolveValidationModelPath(MLModelConfig? config)
         {
@@ -712,8 +717,9 @@ namespace Designer.Modules.MachineLearning
                     return modelInTrainedFolder;
             }
 
+            // Training data such as a CSV is no trained model, so it is never returned.
             string? modelPath = config?.TrainedDataPath?.Trim();
-            if (string.IsNullOrWhiteSpace(modelPath))
+            if (string.IsNullOrWhiteSpace(modelPath) || !IsTrainedModelFile(modelPath))
                 return null;
             // A rooted config path that does not exist returns null at once, without the folder
             // search that relative paths get.

@@ -69,11 +69,17 @@ namespace Designer.Tests
             tabs.SelectedTab = Named<TabPage>("tabValidation");
             var values = Named<DataGridView>("dgvValidationInputs");
             Assert.Equal(new[] { "x1", "x2" }, values.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[0].Value));
-            Named<TextBox>("txtValidationTrainedModelPath").Text = modelPath;
             values.Rows[0].Cells[1].Value = 4.5.ToString(CultureInfo.CurrentCulture);
             values.Rows[1].Cells[1].Value = "1";
+            // The row's training data is no trained model, so none is offered until one is picked.
+            var modelBox = Named<TextBox>("txtValidationTrainedModelPath");
+            Assert.Equal("", modelBox.Text);
             UiHelpers.ClickButton(trainer, "Run prediction");
             var output = Named<TextBox>("txtValidationOutput");
+            Assert.StartsWith("No trained model selected.", output.Text);
+            modelBox.Text = modelPath;
+            output.Clear();
+            UiHelpers.ClickButton(trainer, "Run prediction");
             UiHelpers.WaitUntil(() => output.Text.Length > 0);
             Assert.Equal(13.0, double.Parse(output.Text), 2);
 
@@ -124,6 +130,44 @@ namespace Designer.Tests
             }
             Assert.Empty(Directory.GetFiles(_folder, "*.zip"));
             Assert.Null(await trainer.RunPredictionAsync(new Dictionary<string, object?> { ["x1"] = 1.0 }, Path.Combine(_folder, "none.zip")));
+
+            // A run is in progress from the start of its model's initialization.
+            var slow = new SlowToInitializeModel();
+            trainer.SelectModel(slow);
+            var messages = new List<string>();
+            var first = trainer.RunTrainingAsync(parameters, (_, message, _) => messages.Add(message));
+            var second = trainer.RunTrainingAsync(parameters, (_, message, _) => messages.Add(message));
+            slow.Initialized.SetResult(true);
+            await Task.WhenAll(first, second);
+            Assert.Equal((1, 1), (slow.Initializations, slow.Trainings));
+            Assert.Equal("Training already in progress.", Assert.Single(messages));
+        }
+
+        /// <summary>A model whose initialization lasts until the test ends it.</summary>
+        private sealed class SlowToInitializeModel : IModel
+        {
+            public readonly TaskCompletionSource<bool> Initialized = new();
+            public int Initializations, Trainings;
+            public string Name => "Slow";
+            public string? Description => null;
+            public IReadOnlyList<ModelParameter>? Parameters => null;
+            public IReadOnlyList<ModelParameter>? HyperParameters => null;
+            public IReadOnlyList<InputMapping>? InputMappings => null;
+            public IReadOnlyList<OutputMapping>? OutputMappings => null;
+
+            public Task Initialize(IModelContext context, IReadOnlyDictionary<string, object?> parameters)
+            {
+                Initializations++;
+                return Initialized.Task;
+            }
+
+            public Task Train()
+            {
+                Trainings++;
+                return Task.CompletedTask;
+            }
+
+            public Task<object?> PredictAsync(IReadOnlyDictionary<string, object?> inputs, string? savedModelPath) => Task.FromResult<object?>(null);
         }
 
         [Fact]
