@@ -192,8 +192,11 @@ namespace Designer.Modules.PouEditor
                 {
                     root = JObject.Parse(text);
                 }
-                catch
+                catch (Exception ex)
                 {
+                    // The user is told, because saving then replaces the unreadable document.
+                    MessageBox.Show($"The POU document of {_controllerName} could not be read: {ex.Message}\nA default program is shown; saving replaces the document.",
+                        "POU Editor", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     root = CreateDefaultRootObject();
                 }
             }
@@ -434,6 +437,8 @@ namespace Designer.Modules.PouEditor
                 UpdateCaretStatus();
             };
             _editor.Scroll += (_, _) => _lineGutter?.Invalidate();
+            // Scrolling that follows the caret, from arrow or page keys, raises only VScroll.
+            _editor.VScroll += (_, _) => _lineGutter?.Invalidate();
             // Posted rather than run here, because Mono also drops formatting applied while the
             // handle is being created.
             _editor.HandleCreated += (_, _) => BeginInvoke(new Action(ApplyHighlightIfNeeded));
@@ -603,6 +608,10 @@ namespace Designer.Modules.PouEditor
         private void OnPouListSelectionChanged()
         {
             if (_pouList.SelectedIndex < 0 || _pouList.SelectedIndex >= _entries.Count)
+                return;
+            // Rewriting the selected item's text raises this again for the same entry; reloading it
+            // then would put the old name back into the box the user is typing in.
+            if (_pouList.SelectedIndex == _selectedIndex)
                 return;
 
             // The outgoing entry's text is saved before _selectedIndex moves, because the flush
@@ -863,8 +872,9 @@ namespace Designer.Modules.PouEditor
                 SetModified(false);
                 return true;
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show("The POUs could not be saved: " + ex.Message, "POU Editor", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
         }

@@ -31,6 +31,14 @@ namespace Designer.Modules.PouEditor
                 box.SelectionColor = DefaultColor;
                 box.SelectionFont = font;
                 box.Select(0, 0);
+                foreach (Match m in KeywordRegex.Matches(s))
+                {
+                    box.Select(m.Index, m.Length);
+                    box.SelectionColor = KeywordColor;
+                    box.SelectionFont = font;
+                }
+                // Comments are coloured after keywords, so a keyword inside a comment keeps the
+                // comment colour.
                 string[] lines = s.Split('\n');
                 int pos = 0;
                 for (int li = 0; li < lines.Length; li++)
@@ -51,16 +59,15 @@ namespace Designer.Modules.PouEditor
                     // the next line starting at offset 5.
                     pos += line.Length + 1;
                 }
-                foreach (Match m in KeywordRegex.Matches(s))
-                {
-                    box.Select(m.Index, m.Length);
-                    box.SelectionColor = KeywordColor;
-                    box.SelectionFont = font;
-                }
                 // The start is clamped so it never lies beyond the text.
                 box.Select(Math.Min(selStart, box.TextLength), selLen);
-                box.SelectionColor = DefaultColor;
-                box.SelectionFont = font;
+                // At a bare caret this sets the colour typing goes on in; a selection keeps the
+                // colours just applied.
+                if (selLen == 0)
+                {
+                    box.SelectionColor = DefaultColor;
+                    box.SelectionFont = font;
+                }
             }
             finally { box.ResumeLayout(); }
         }

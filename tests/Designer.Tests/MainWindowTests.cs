@@ -36,7 +36,8 @@ namespace Designer.Tests
         [Fact]
         public void PouEditorMigratesLegacyDocumentAndSavesAddedPou() => UiHelpers.OnUiThread(() =>
         {
-            _manager.SaveControllerPouJsonText("PLC1", "{ \"digitalMode\": \"keepLast\", \"stProgram\": \"RUN;\" }");
+            string program = "RUN; (* RUN *)" + string.Concat(Enumerable.Repeat("\nRUN;", 60));
+            _manager.SaveControllerPouJsonText("PLC1", new JObject { ["digitalMode"] = "keepLast", ["stProgram"] = program }.ToString());
             using var form = OpenMainWindow("PLC1 POU");
             var page = UiHelpers.Find<TabControl>(form).SelectedTab;
             Assert.Equal("PLC1", Assert.IsType<PouEditorTabTag>(page.Tag).ControllerName);
@@ -45,6 +46,17 @@ namespace Designer.Tests
             var text = UiHelpers.Find<RichTextBox>(editor);
             text.Select(0, 3);
             Assert.Equal(Color.FromArgb(0x56, 0x9C, 0xD6).ToArgb(), text.SelectionColor.ToArgb());
+            // A keyword inside a comment keeps the comment's colour.
+            text.Select(8, 3);
+            Assert.Equal(Color.FromArgb(0x57, 0xA6, 0x4A).ToArgb(), text.SelectionColor.ToArgb());
+            // The line numbers follow when the caret scrolls the text.
+            var gutter = UiHelpers.Find<Panel>(editor, p => p.GetType().Name == "LineGutterPanel");
+            bool repainted = false;
+            gutter.Invalidated += (_, _) => repainted = true;
+            text.Select(text.TextLength, 0);
+            text.ScrollToCaret();
+            Application.DoEvents();
+            Assert.True(repainted);
 
             UiHelpers.ClickButton(editor, "+ Function");
             Assert.True(editor.IsModified);
@@ -58,7 +70,7 @@ namespace Designer.Tests
             var pous = (JArray)root["pous"]!;
             Assert.Equal(2, pous.Count);
             Assert.Equal("Main", (string?)pous[0]["name"]);
-            Assert.Equal("RUN;", (string?)pous[0]["stProgram"]);
+            Assert.Equal(program, (string?)pous[0]["stProgram"]);
             Assert.Equal("MyFC", (string?)pous[1]["name"]);
             Assert.Equal("function", (string?)pous[1]["kind"]);
         });
