@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Designer.Modules.Historian;
+using Newtonsoft.Json;
 
 namespace Designer.Modules.Historian
 {
@@ -480,7 +481,8 @@ namespace Designer.Modules.Historian
         }
 
         /// <summary>
-        /// Builds a new Historian and copies each top-level property into it, so the property
+        /// Builds a new Historian and copies each top-level property into it, with copies of its own
+        /// of the remote service and export settings that OnOkClick edits in place, so the property
         /// assignments in OnOkClick never touch the caller's object. The caller sees the edits only
         /// through ResultHistorian. Call this before the dialog is shown, because OnDialogLoad
         /// reads _historian.
@@ -504,8 +506,8 @@ namespace Designer.Modules.Historian
                     PostgresDatabase = historian.PostgresDatabase,
                     PostgresUsername = historian.PostgresUsername,
                     PostgresPassword = historian.PostgresPassword,
-                    RemoteService = historian.RemoteService,
-                    Export = historian.Export
+                    RemoteService = JsonConvert.DeserializeObject<Historian.ClassIO.RemoteServiceSettings>(JsonConvert.SerializeObject(historian.RemoteService))!,
+                    Export = JsonConvert.DeserializeObject<Historian.ClassIO.ExportSettings>(JsonConvert.SerializeObject(historian.Export))!
                 };
         }
 
