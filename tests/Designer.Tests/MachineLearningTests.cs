@@ -60,7 +60,7 @@ namespace Designer.Tests
 
             tabs.SelectedTab = Named<TabPage>("tabTraining");
             UiHelpers.ClickButton(trainer, "Run training");
-            var log = Named<TextBox>("lstLog");
+            var log = Named<TextBox>("txtLog");
             UiHelpers.WaitUntil(() => Named<Button>("btnRun").Enabled);
             Assert.Contains("3000 epochs", log.Text);
             string modelPath = Path.Combine(MLPaths.TrainedModelSaveFolder, "linear_regression.zip");

@@ -42,8 +42,8 @@ namespace Designer.Modules.MachineLearning
         private System.Windows.Forms.Label configLblName;
         private System.Windows.Forms.Label configLblCategory;
         private System.Windows.Forms.ComboBox configCategoryCombo;
-        private System.Windows.Forms.Label configLblKind;
-        private System.Windows.Forms.ComboBox configModelKindCombo;
+        private System.Windows.Forms.Label configLblModelType;
+        private System.Windows.Forms.ComboBox configModelTypeCombo;
         private System.Windows.Forms.Label configLblData;
         private System.Windows.Forms.TextBox configTrainedDataPathTextBox;
         private System.Windows.Forms.Button configSelectTrainedDataButton;
@@ -86,9 +86,9 @@ namespace Designer.Modules.MachineLearning
         private System.Windows.Forms.DataGridViewTextBoxColumn colParamDescription;
         private System.Windows.Forms.Button btnRun;
         private System.Windows.Forms.Button btnStop;
-        private System.Windows.Forms.TextBox lstLog;
-        private System.Windows.Forms.Panel panel1;
-        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.TextBox txtLog;
+        private System.Windows.Forms.Panel panelModelsGrid;
+        private System.Windows.Forms.Panel panelLog;
         private System.Windows.Forms.Panel panelValidation;
         private System.Windows.Forms.Button btnValidationSelectTrainedModel;
         private System.Windows.Forms.TextBox txtValidationTrainedModelPath;
@@ -102,7 +102,7 @@ namespace Designer.Modules.MachineLearning
         private System.Windows.Forms.Button btnRunPrediction;
         private System.Windows.Forms.Button btnClearValidation;
         private System.Windows.Forms.RichTextBox ModelDescriptionRichTextBox;
-        private System.Windows.Forms.Label configLbDescription;
+        private System.Windows.Forms.Label configLblDescription;
         private System.Windows.Forms.ComboBox cmbModelsList;
 
         /// <summary> 
@@ -128,7 +128,7 @@ namespace Designer.Modules.MachineLearning
         {
             mainTabControl = new TabControl();
             tabModels = new TabPage();
-            panel1 = new Panel();
+            panelModelsGrid = new Panel();
             dgvModels = new DataGridView();
             colName = new DataGridViewTextBoxColumn();
             colModelKind = new DataGridViewTextBoxColumn();
@@ -153,12 +153,12 @@ namespace Designer.Modules.MachineLearning
             configTabModel = new TabPage();
             cmbModelsList = new ComboBox();
             ModelDescriptionRichTextBox = new RichTextBox();
-            configLbDescription = new Label();
+            configLblDescription = new Label();
             configLblName = new Label();
             configLblCategory = new Label();
             configCategoryCombo = new ComboBox();
-            configLblKind = new Label();
-            configModelKindCombo = new ComboBox();
+            configLblModelType = new Label();
+            configModelTypeCombo = new ComboBox();
             configLblData = new Label();
             configTrainedDataPathTextBox = new TextBox();
             configSelectTrainedDataButton = new Button();
@@ -195,8 +195,8 @@ namespace Designer.Modules.MachineLearning
             configApplyButton = new Button();
             configCancelButton = new Button();
             tabTraining = new TabPage();
-            panel2 = new Panel();
-            lstLog = new TextBox();
+            panelLog = new Panel();
+            txtLog = new TextBox();
             panelParams = new Panel();
             lblModel = new Label();
             cmbModel = new ComboBox();
@@ -223,7 +223,7 @@ namespace Designer.Modules.MachineLearning
             btnClearValidation = new Button();
             mainTabControl.SuspendLayout();
             tabModels.SuspendLayout();
-            panel1.SuspendLayout();
+            panelModelsGrid.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)dgvModels).BeginInit();
             panelModelFolder.SuspendLayout();
             panelModelButtons.SuspendLayout();
@@ -243,7 +243,7 @@ namespace Designer.Modules.MachineLearning
             configHyperPanel.SuspendLayout();
             configBottomPanel.SuspendLayout();
             tabTraining.SuspendLayout();
-            panel2.SuspendLayout();
+            panelLog.SuspendLayout();
             panelParams.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)dgvParameters).BeginInit();
             tabValidation.SuspendLayout();
@@ -266,7 +266,7 @@ namespace Designer.Modules.MachineLearning
             // 
             // tabModels
             // 
-            tabModels.Controls.Add(panel1);
+            tabModels.Controls.Add(panelModelsGrid);
             tabModels.Controls.Add(panelModelButtons);
             tabModels.Controls.Add(panelModelFolder);
             tabModels.Location = new Point(4, 24);
@@ -277,14 +277,14 @@ namespace Designer.Modules.MachineLearning
             tabModels.Text = "Models";
             tabModels.UseVisualStyleBackColor = true;
             // 
-            // panel1
+            // panelModelsGrid
             // 
-            panel1.Controls.Add(dgvModels);
-            panel1.Dock = DockStyle.Fill;
-            panel1.Location = new Point(6, 46);
-            panel1.Name = "panel1";
-            panel1.Size = new Size(707, 471);
-            panel1.TabIndex = 2;
+            panelModelsGrid.Controls.Add(dgvModels);
+            panelModelsGrid.Dock = DockStyle.Fill;
+            panelModelsGrid.Location = new Point(6, 46);
+            panelModelsGrid.Name = "panelModelsGrid";
+            panelModelsGrid.Size = new Size(707, 471);
+            panelModelsGrid.TabIndex = 2;
             // 
             // dgvModels
             // 
@@ -499,12 +499,12 @@ namespace Designer.Modules.MachineLearning
             // 
             configTabModel.Controls.Add(cmbModelsList);
             configTabModel.Controls.Add(ModelDescriptionRichTextBox);
-            configTabModel.Controls.Add(configLbDescription);
+            configTabModel.Controls.Add(configLblDescription);
             configTabModel.Controls.Add(configLblName);
             configTabModel.Controls.Add(configLblCategory);
             configTabModel.Controls.Add(configCategoryCombo);
-            configTabModel.Controls.Add(configLblKind);
-            configTabModel.Controls.Add(configModelKindCombo);
+            configTabModel.Controls.Add(configLblModelType);
+            configTabModel.Controls.Add(configModelTypeCombo);
             configTabModel.Controls.Add(configLblData);
             configTabModel.Controls.Add(configTrainedDataPathTextBox);
             configTabModel.Controls.Add(configSelectTrainedDataButton);
@@ -532,14 +532,14 @@ namespace Designer.Modules.MachineLearning
             ModelDescriptionRichTextBox.TabIndex = 11;
             ModelDescriptionRichTextBox.Text = "";
             // 
-            // configLbDescription
+            // configLblDescription
             // 
-            configLbDescription.AutoSize = true;
-            configLbDescription.Location = new Point(22, 193);
-            configLbDescription.Name = "configLbDescription";
-            configLbDescription.Size = new Size(67, 15);
-            configLbDescription.TabIndex = 10;
-            configLbDescription.Text = "Description";
+            configLblDescription.AutoSize = true;
+            configLblDescription.Location = new Point(22, 193);
+            configLblDescription.Name = "configLblDescription";
+            configLblDescription.Size = new Size(67, 15);
+            configLblDescription.TabIndex = 10;
+            configLblDescription.Text = "Description";
             // 
             // configLblName
             // 
@@ -567,22 +567,22 @@ namespace Designer.Modules.MachineLearning
             configCategoryCombo.Size = new Size(200, 23);
             configCategoryCombo.TabIndex = 3;
             // 
-            // configLblKind
+            // configLblModelType
             // 
-            configLblKind.AutoSize = true;
-            configLblKind.Location = new Point(293, 25);
-            configLblKind.Name = "configLblKind";
-            configLblKind.Size = new Size(67, 15);
-            configLblKind.TabIndex = 4;
-            configLblKind.Text = "Model type";
+            configLblModelType.AutoSize = true;
+            configLblModelType.Location = new Point(293, 25);
+            configLblModelType.Name = "configLblModelType";
+            configLblModelType.Size = new Size(67, 15);
+            configLblModelType.TabIndex = 4;
+            configLblModelType.Text = "Model type";
             // 
-            // configModelKindCombo
+            // configModelTypeCombo
             // 
-            configModelKindCombo.DropDownStyle = ComboBoxStyle.DropDownList;
-            configModelKindCombo.Location = new Point(293, 59);
-            configModelKindCombo.Name = "configModelKindCombo";
-            configModelKindCombo.Size = new Size(200, 23);
-            configModelKindCombo.TabIndex = 5;
+            configModelTypeCombo.DropDownStyle = ComboBoxStyle.DropDownList;
+            configModelTypeCombo.Location = new Point(293, 59);
+            configModelTypeCombo.Name = "configModelTypeCombo";
+            configModelTypeCombo.Size = new Size(200, 23);
+            configModelTypeCombo.TabIndex = 5;
             // 
             // configLblData
             // 
@@ -907,7 +907,7 @@ namespace Designer.Modules.MachineLearning
             // 
             // tabTraining
             // 
-            tabTraining.Controls.Add(panel2);
+            tabTraining.Controls.Add(panelLog);
             tabTraining.Controls.Add(panelParams);
             tabTraining.Location = new Point(4, 24);
             tabTraining.Name = "tabTraining";
@@ -917,26 +917,26 @@ namespace Designer.Modules.MachineLearning
             tabTraining.Text = "Training";
             tabTraining.UseVisualStyleBackColor = true;
             // 
-            // panel2
+            // panelLog
             // 
-            panel2.Controls.Add(lstLog);
-            panel2.Dock = DockStyle.Fill;
-            panel2.Location = new Point(6, 292);
-            panel2.Name = "panel2";
-            panel2.Size = new Size(707, 225);
-            panel2.TabIndex = 1;
+            panelLog.Controls.Add(txtLog);
+            panelLog.Dock = DockStyle.Fill;
+            panelLog.Location = new Point(6, 292);
+            panelLog.Name = "panelLog";
+            panelLog.Size = new Size(707, 225);
+            panelLog.TabIndex = 1;
             // 
-            // lstLog
+            // txtLog
             // 
-            lstLog.Dock = DockStyle.Fill;
-            lstLog.Location = new Point(0, 0);
-            lstLog.Multiline = true;
-            lstLog.Name = "lstLog";
-            lstLog.ReadOnly = true;
-            lstLog.ScrollBars = ScrollBars.Vertical;
-            lstLog.Size = new Size(707, 225);
-            lstLog.TabIndex = 0;
-            lstLog.WordWrap = false;
+            txtLog.Dock = DockStyle.Fill;
+            txtLog.Location = new Point(0, 0);
+            txtLog.Multiline = true;
+            txtLog.Name = "txtLog";
+            txtLog.ReadOnly = true;
+            txtLog.ScrollBars = ScrollBars.Vertical;
+            txtLog.Size = new Size(707, 225);
+            txtLog.TabIndex = 0;
+            txtLog.WordWrap = false;
             // 
             // panelParams
             // 
@@ -1174,7 +1174,7 @@ namespace Designer.Modules.MachineLearning
             Load += Trainer_Load;
             mainTabControl.ResumeLayout(false);
             tabModels.ResumeLayout(false);
-            panel1.ResumeLayout(false);
+            panelModelsGrid.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)dgvModels).EndInit();
             panelModelFolder.ResumeLayout(false);
             panelModelFolder.PerformLayout();
@@ -1197,8 +1197,8 @@ namespace Designer.Modules.MachineLearning
             configHyperPanel.ResumeLayout(false);
             configBottomPanel.ResumeLayout(false);
             tabTraining.ResumeLayout(false);
-            panel2.ResumeLayout(false);
-            panel2.PerformLayout();
+            panelLog.ResumeLayout(false);
+            panelLog.PerformLayout();
             panelParams.ResumeLayout(false);
             panelParams.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)dgvParameters).EndInit();

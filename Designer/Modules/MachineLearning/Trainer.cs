@@ -92,7 +92,7 @@ namespace Designer.Modules.MachineLearning
             // here raises nothing, and the kind list must be filled by the explicit call that
             // follows.
             configCategoryCombo.SelectedIndex = 0;
-            RefreshConfigModelKindList();
+            RefreshConfigModelTypeList();
             EventHandler keepModelFolderButtonsClear = (_, _) =>
             {
                 // Space kept right of the text box for two buttons and three 8-pixel gaps. With a
@@ -104,8 +104,8 @@ namespace Designer.Modules.MachineLearning
             };
             panelModelFolder.Resize += keepModelFolderButtonsClear;
             keepModelFolderButtonsClear(panelModelFolder, EventArgs.Empty);
-            configCategoryCombo.SelectedIndexChanged += (_, _) => RefreshConfigModelKindList();
-            configModelKindCombo.SelectedIndexChanged += (_, _) =>
+            configCategoryCombo.SelectedIndexChanged += (_, _) => RefreshConfigModelTypeList();
+            configModelTypeCombo.SelectedIndexChanged += (_, _) =>
             {
                 RefreshConfigModelsList();
             };
@@ -221,7 +221,7 @@ namespace Designer.Modules.MachineLearning
             foreach (string c in ModelKindCatalog.GetCategories(_configuratorKinds))
                 configCategoryCombo.Items.Add(c);
             configCategoryCombo.SelectedIndex = 0;
-            RefreshConfigModelKindList();
+            RefreshConfigModelTypeList();
             UpdateModelLoadState();
             // Runs last so the configurator clones the selected row from the rebuilt grid, or
             // clears when no row is selected.
@@ -461,8 +461,7 @@ namespace Designer.Modules.MachineLearning
 
         private void Configurator_ApplyClicked(object? sender, EventArgs e)
         {
-            // Writes every config tab's grid into _configuratorModel. In the shown code it always
-            // returns true.
+            // Writes every config tab's grid into _configuratorModel. It always returns true.
             if (!ValidateAndCollectConfig())
                 return;
             if (_configuratorModel == null)
@@ -801,7 +800,7 @@ namespace Designer.Modules.MachineLearning
             }
         }
 
-        private void RefreshConfigModelKindList()
+        private void RefreshConfigModelTypeList()
         {
             // Index 0 is "All", which becomes a null category filter.
             string? category = configCategoryCombo.SelectedIndex <= 0 ? null : configCategoryCombo.SelectedItem?.ToString();
@@ -812,16 +811,16 @@ namespace Designer.Modules.MachineLearning
                 .Distinct(StringComparer.OrdinalIgnoreCase)
                 .OrderBy(t => t)
                 .ToList();
-            configModelKindCombo.Items.Clear();
+            configModelTypeCombo.Items.Clear();
             foreach (var t in modelTypes)
-                configModelKindCombo.Items.Add(t);
-            if (configModelKindCombo.Items.Count > 0)
+                configModelTypeCombo.Items.Add(t);
+            if (configModelTypeCombo.Items.Count > 0)
             {
                 string? selectedType = _configuratorModel?.ModelType;
                 // Items.IndexOf compares the stored strings exactly, so a configurator type that
                 // differs in case falls back to the first type.
-                int idx = string.IsNullOrWhiteSpace(selectedType) ? -1 : configModelKindCombo.Items.IndexOf(selectedType);
-                configModelKindCombo.SelectedIndex = idx >= 0 ? idx : 0;
+                int idx = string.IsNullOrWhiteSpace(selectedType) ? -1 : configModelTypeCombo.Items.IndexOf(selectedType);
+                configModelTypeCombo.SelectedIndex = idx >= 0 ? idx : 0;
             }
             else
             {
@@ -842,7 +841,7 @@ namespace Designer.Modules.MachineLearning
         private void RefreshConfigModelsList()
         {
             string? category = configCategoryCombo.SelectedIndex <= 0 ? null : configCategoryCombo.SelectedItem?.ToString();
-            string? modelTypeFilter = configModelKindCombo.SelectedItem?.ToString();
+            string? modelTypeFilter = configModelTypeCombo.SelectedItem?.ToString();
             var filtered = ModelKindCatalog.GetKindsByCategory(_configuratorKinds, category)
                 .Where(k => string.IsNullOrWhiteSpace(modelTypeFilter) || string.Equals(k.ModelType, modelTypeFilter, StringComparison.OrdinalIgnoreCase))
                 .ToList();
@@ -891,7 +890,7 @@ namespace Designer.Modules.MachineLearning
                 // model keeps the current combo choice.
                 if (!string.IsNullOrEmpty(_configuratorModel.ModelKindId) ||
                     !string.IsNullOrEmpty(_configuratorModel.ModelType))
-                    RefreshConfigModelKindList();
+                    RefreshConfigModelTypeList();
                 RefreshConfigInputsTab();
                 RefreshConfigOutputsTab();
             }
@@ -902,7 +901,7 @@ namespace Designer.Modules.MachineLearning
                 // handler; the explicit call below covers the case where the index was already 0.
                 if (configCategoryCombo.Items.Count > 0)
                     configCategoryCombo.SelectedIndex = 0;
-                RefreshConfigModelKindList();
+                RefreshConfigModelTypeList();
             }
             RefreshConfigParametersTab();
             RefreshConfigHyperParametersTab();
@@ -1610,14 +1609,14 @@ namespace Designer.Modules.MachineLearning
         /// </summary>
         private void Log(string source, string message, LogLevel level)
         {
-            if (lstLog.InvokeRequired)
+            if (txtLog.InvokeRequired)
             {
-                lstLog.Invoke(new Action(() => Log(source, message, level)));
+                txtLog.Invoke(new Action(() => Log(source, message, level)));
                 return;
             }
             string line = $"[{DateTime.Now:HH:mm:ss}] [{source}] {message}";
-            lstLog.AppendText(line + Environment.NewLine);
-            lstLog.ScrollToCaret();
+            txtLog.AppendText(line + Environment.NewLine);
+            txtLog.ScrollToCaret();
         }
 
         /// <summary>
@@ -1715,10 +1714,10 @@ namespace Designer.Modules.MachineLearning
                     // Last fallback: the cmbModel plugin with the Training tab grid values, where
                     // only the data path comes from the Configure box.
                     var fallbackParams = new Dictionary<string, object>(GetParametersFromGrid() ?? new Dictionary<string, object>(), StringComparer.OrdinalIgnoreCase);
-                    string? modelPath = configTrainedDataPathTextBox?.Text?.Trim();
-                    if (!string.IsNullOrWhiteSpace(modelPath))
+                    string? trainedDataPath = configTrainedDataPathTextBox?.Text?.Trim();
+                    if (!string.IsNullOrWhiteSpace(trainedDataPath))
                     {
-                        string resolvedPath = Path.IsPathRooted(modelPath) ? modelPath : Path.Combine(MLPaths.TrainedDataFolder, Path.GetFileName(modelPath));
+                        string resolvedPath = Path.IsPathRooted(trainedDataPath) ? trainedDataPath : Path.Combine(MLPaths.TrainedDataFolder, Path.GetFileName(trainedDataPath));
                         fallbackParams["TrainedDataPath"] = resolvedPath;
                         fallbackParams["TrainingDataPath"] = resolvedPath;
                     }
@@ -1735,7 +1734,7 @@ namespace Designer.Modules.MachineLearning
             btnStop.Enabled = true;
             // The log is cleared only after a model has resolved, so a failed Run click keeps the
             // previous run's log.
-            lstLog.Clear();
+            txtLog.Clear();
             _trainer.SelectModel(model);
             try
             {
