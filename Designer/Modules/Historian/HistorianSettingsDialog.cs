@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using Designer.Modules.Historian;
 using Newtonsoft.Json;
 
 namespace Designer.Modules.Historian
@@ -415,13 +414,13 @@ namespace Designer.Modules.Historian
             var workingHistorian = _historian ?? new Historian.ClassIO.Historian();
 
             // Load existing settings from historian
-            _loggingIntervalNumeric.Value = Math.Max(1, Math.Min(3600, workingHistorian.LoggingIntervalSeconds));
+            _loggingIntervalNumeric.Value = Math.Max(_loggingIntervalNumeric.Minimum, Math.Min(_loggingIntervalNumeric.Maximum, workingHistorian.LoggingIntervalSeconds));
 
             // An empty or null DatabaseType is shown as SQLite.
             var dbType = string.IsNullOrEmpty(workingHistorian.DatabaseType) ? "SQLite" : workingHistorian.DatabaseType;
             _databaseTypeCombo.SelectedItem = dbType;
 
-            _maxStorageSizeNumeric.Value = Math.Max(1, Math.Min(100000, workingHistorian.MaxStorageSizeMB));
+            _maxStorageSizeNumeric.Value = Math.Max(_maxStorageSizeNumeric.Minimum, Math.Min(_maxStorageSizeNumeric.Maximum, workingHistorian.MaxStorageSizeMB));
 
             var policy = string.IsNullOrEmpty(workingHistorian.RetentionPolicy) ? "Days" : workingHistorian.RetentionPolicy;
             // Only a listed policy is selected. An empty, null or unknown value falls back to the
@@ -435,7 +434,7 @@ namespace Designer.Modules.Historian
                 _retentionPolicyCombo.SelectedIndex = 0;
             }
 
-            _retentionDaysNumeric.Value = Math.Max(1, Math.Min(3650, workingHistorian.RetentionDays));
+            _retentionDaysNumeric.Value = Math.Max(_retentionDaysNumeric.Minimum, Math.Min(_retentionDaysNumeric.Maximum, workingHistorian.RetentionDays));
             _enabledCheckBox.Checked = workingHistorian.Enabled;
             // Only the exact, case-sensitive string "remote" selects remote. Every other value,
             // including null, shows as local.
