@@ -42,7 +42,7 @@ namespace Designer.Modules.PouEditor
         private sealed class PouEntry
         {
             public string Name { get; set; } = "";
-            public string Kind { get; set; } = "program";
+            public string Kind { get; set; } = KindProgram;
             public string StProgram { get; set; } = "";
         }
 
@@ -74,7 +74,7 @@ namespace Designer.Modules.PouEditor
             public override string ToString() => $"{TableName} / {Tag.Name}  ({Tag.Address})";
         }
 
-        private Designer.Modules.Project.ProjectManager _projectManager;
+        private ProjectManager _projectManager;
         private string _controllerName = string.Empty;
         private bool _loadingSelection;
         private bool _modified;
@@ -127,7 +127,7 @@ namespace Designer.Modules.PouEditor
         public bool IsModified => _modified;
 
         public void SetProjectContext(
-            Designer.Modules.Project.ProjectManager projectManager,
+            ProjectManager projectManager,
             string controllerName,
             string? selectPouName = null)
         {
@@ -209,13 +209,13 @@ namespace Designer.Modules.PouEditor
             {
                 foreach (var item in pousToken.OfType<JObject>())
                 {
-                    string name = (item["name"])?.ToString()?.Trim() ?? "";
+                    string name = item["name"]?.ToString()?.Trim() ?? "";
                     // Entries without a name are dropped on load and are not written back on save.
                     if (name.Length == 0)
                         continue;
                     // Any kind other than "function", including missing or unknown values, is read
                     // as a program.
-                    string kind = (item["kind"])?.ToString()?.Trim().ToLowerInvariant() ?? KindProgram;
+                    string kind = item["kind"]?.ToString()?.Trim().ToLowerInvariant() ?? KindProgram;
                     if (kind != KindFunction)
                         kind = KindProgram;
                     // Both camel and Pascal casing of the key are accepted on read; save writes
