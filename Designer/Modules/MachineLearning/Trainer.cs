@@ -514,14 +514,12 @@ namespace Designer.Modules.MachineLearning
         {
             // Trimmed before loading, so a path with stray spaces still passes the
             // Directory.Exists check.
-            string path = txtModelFolder.Text.Trim();
-            LoadModelsFromFolder(path);
+            LoadModelsFromFolder(txtModelFolder.Text.Trim());
         }
 
         private void BtnRefreshModels_Click(object? sender, EventArgs e)
         {
-            string path = txtModelFolder.Text.Trim();
-            LoadModelsFromFolder(path);
+            LoadModelsFromFolder(txtModelFolder.Text.Trim());
         }
 
         /// <summary>
@@ -1243,14 +1241,13 @@ namespace Designer.Modules.MachineLearning
             if (configInputMappingGrid.Columns.Count >= 2)
             {
                 var col = configInputMappingGrid.Columns[1];
-                bool wantCombo = hasCsv;
                 bool isCombo = col is DataGridViewComboBoxColumn;
-                if (wantCombo != isCombo)
+                if (hasCsv != isCombo)
                 {
                     // Removing the column drops its cell values; this is harmless because all rows
                     // are rebuilt below.
                     configInputMappingGrid.Columns.RemoveAt(1);
-                    if (wantCombo)
+                    if (hasCsv)
                     {
                         var combo = new DataGridViewComboBoxColumn
                         {
@@ -1333,12 +1330,11 @@ namespace Designer.Modules.MachineLearning
             if (configOutputGrid.Columns.Count >= 2)
             {
                 var col = configOutputGrid.Columns[1];
-                bool wantCombo = hasCsv;
                 bool isCombo = col is DataGridViewComboBoxColumn;
-                if (wantCombo != isCombo)
+                if (hasCsv != isCombo)
                 {
                     configOutputGrid.Columns.RemoveAt(1);
-                    if (wantCombo)
+                    if (hasCsv)
                     {
                         var combo = new DataGridViewComboBoxColumn
                         {
