@@ -149,10 +149,11 @@ namespace Designer.Modules.MachineLearning
             // Example: selecting C:\Work\Models also adds C:\Work\bin\Debug\Models and
             // C:\Work\bin\Release\Models; trimming separators first lets a trailing slash still
             // match "Models" and still give C:\Work as the parent.
+            string trimmedDirectory = selectedDirectory?.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) ?? string.Empty;
             if (!string.IsNullOrWhiteSpace(selectedDirectory) &&
-                string.Equals(Path.GetFileName(selectedDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar)), "Models", StringComparison.OrdinalIgnoreCase))
+                string.Equals(Path.GetFileName(trimmedDirectory), "Models", StringComparison.OrdinalIgnoreCase))
             {
-                string? parent = Path.GetDirectoryName(selectedDirectory.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar));
+                string? parent = Path.GetDirectoryName(trimmedDirectory);
                 if (!string.IsNullOrWhiteSpace(parent))
                 {
                     directories.Add(Path.Combine(parent, "bin", "Debug", "Models"));
