@@ -121,6 +121,32 @@ namespace Designer.Tests
         });
 
         [Fact]
+        public void PouEditorStillPaintsAfterOneEditRemovesTheColouredRunAtALinesEnd() => UiHelpers.OnUiThread(() =>
+        {
+            using var form = OpenMainWindow("PLC1 POU");
+            var text = UiHelpers.Find<RichTextBox>(form);
+            // One uncoloured run, as typing leaves it, coloured by the debounce with the caret at its end.
+            text.Text = "DO[5] := DI[2] AND TRUE";
+            text.Select(text.TextLength, 0);
+            var coloured = DateTime.UtcNow.AddSeconds(1);
+            UiHelpers.WaitUntil(() => DateTime.UtcNow > coloured);
+
+            // The keyword and the space before it go in one edit, as Delete on that selection does.
+            text.Select(text.TextLength - 5, 5);
+            text.SelectedText = "";
+            Exception? paintFailure = null;
+            ThreadExceptionEventHandler onFailure = (_, e) => paintFailure = e.Exception;
+            Application.ThreadException += onFailure;
+            try { text.Refresh(); }
+            finally { Application.ThreadException -= onFailure; }
+
+            Assert.Null(paintFailure);
+            Assert.Equal("DO[5] := DI[2] AND", text.Text);
+            text.Select(15, 3);
+            Assert.Equal(Color.FromArgb(0x56, 0x9C, 0xD6).ToArgb(), text.SelectionColor.ToArgb());
+        });
+
+        [Fact]
         public void SharedHistorianShowsSummaryAndLinksAndSavesConfiguredSettings() => UiHelpers.OnUiThread(() =>
         {
             _manager.SaveSharedHistorianConfig(new ProjectHistorianConfig

@@ -97,6 +97,7 @@ namespace Designer.Modules.PouEditor
         private System.Windows.Forms.Timer _highlightDebounce;
         private bool _applyingHighlight;
         private string _lastHighlightedText = string.Empty;
+        private int _lastTextLength;
 
         /// <summary>Draws ST line numbers aligned with the edit control.</summary>
         private sealed class LineGutterPanel : Panel
@@ -426,12 +427,19 @@ namespace Designer.Modules.PouEditor
 
             _editor.TextChanged += (_, _) =>
             {
+                int previousLength = _lastTextLength;
+                _lastTextLength = _editor.TextLength;
                 if (_loadingSelection || _applyingHighlight)
                     return;
 
                 FlushEditorToEntry();
                 SetModified(true);
-                ScheduleHighlight();
+                // An edit that shortens the text is laid out afresh and recoloured before the next
+                // paint (see ApplyHighlightIfNeeded); typing keeps the debounce.
+                if (_lastTextLength < previousLength)
+                    ApplyHighlightIfNeeded(relayout: true);
+                else
+                    ScheduleHighlight();
                 _lineGutter?.Invalidate();
                 UpdateCaretStatus();
             };
@@ -440,7 +448,7 @@ namespace Designer.Modules.PouEditor
             _editor.VScroll += (_, _) => _lineGutter?.Invalidate();
             // Posted rather than run here, because Mono also drops formatting applied while the
             // handle is being created.
-            _editor.HandleCreated += (_, _) => BeginInvoke(new Action(ApplyHighlightIfNeeded));
+            _editor.HandleCreated += (_, _) => BeginInvoke(new Action(() => ApplyHighlightIfNeeded()));
 
             _editor.KeyDown += Editor_KeyDown;
             _editor.KeyUp += (_, _) => UpdateCaretStatus();
@@ -497,7 +505,7 @@ namespace Designer.Modules.PouEditor
             _highlightDebounce.Start();
         }
 
-        private void ApplyHighlightIfNeeded()
+        private void ApplyHighlightIfNeeded(bool relayout = false)
         {
             // Formatting applied before the editor has a window handle is lost; the HandleCreated
             // handler applies it later.
@@ -507,7 +515,7 @@ namespace Designer.Modules.PouEditor
             var t = _editor.Text ?? string.Empty;
             // Skips recolouring when the text is unchanged since the last pass; selecting a POU
             // whose text matches the last highlighted text leaves the existing colours in place.
-            if (string.Equals(t, _lastHighlightedText, StringComparison.Ordinal))
+            if (!relayout && string.Equals(t, _lastHighlightedText, StringComparison.Ordinal))
                 return;
 
             // The flag makes the editor's TextChanged handler return early, so recolouring does
@@ -516,6 +524,18 @@ namespace Designer.Modules.PouEditor
             _applyingHighlight = true;
             try
             {
+                if (relayout)
+                {
+                    // Mono's RichTextBox can leave a colour run past a line's end when one deletion
+                    // spans runs and ends where one ends, and then fails to paint that line.
+                    // Recolouring does not move the runs; setting the text again rebuilds them.
+                    // Its undo history keeps positions and text, so undo still works.
+                    int selStart = _editor.SelectionStart;
+                    int selLength = _editor.SelectionLength;
+                    _editor.Text = string.Empty;
+                    _editor.Text = t;
+                    _editor.Select(selStart, selLength);
+                }
                 StructuredTextSyntaxHighlighter.Apply(_editor, _editorFont);
                 _lastHighlightedText = t;
             }
